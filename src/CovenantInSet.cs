@@ -1,5 +1,4 @@
 using cz.belletix.db;
-using cz.belletix.db.Functions;
 using cz.belletix.db.Mapping;
 using cz.belletix.isor.BaseObjects;
 using System;
