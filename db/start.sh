@@ -10,13 +10,14 @@ if ! command -v mariadbd >/dev/null 2>&1 && [ ! -x /usr/sbin/mariadbd ]; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server >/dev/null
 fi
 export PATH="$PATH:/usr/sbin"
-if [ -f "$D.pid" ]; then
-  kill "$(cat "$D.pid")" 2>/dev/null || true
-  for _ in $(seq 1 50); do kill -0 "$(cat "$D.pid")" 2>/dev/null || break; sleep 0.2; done
+pid=$(cat "$D.pid" 2>/dev/null || true)
+if [ -n "$pid" ]; then
+  kill "$pid" 2>/dev/null || true
+  for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
 fi
 rm -rf "$D" "$D.sock" "$D.pid"
 mariadb-install-db --user=root --datadir="$D" --lower-case-table-names=1 \
-  --auth-root-authentication-method=normal >/dev/null
+  --auth-root-authentication-method=normal >"$D.install.log" 2>&1
 nohup mariadbd --user=root --datadir="$D" --socket="$D.sock" --pid-file="$D.pid" --port=3307 \
   --bind-address=127.0.0.1 --lower-case-table-names=1 --sql-mode=ORACLE \
   --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci >"$D.log" 2>&1 &

@@ -79,7 +79,7 @@ namespace Covenants.Tests
             Assert.Equal((mIdSet, 77L, "Y", "F", (long?)9, (DateTime?)new DateTime(2025, 10, 2), "FINISHED", "Dokončeno"),
                 (got.CovenantSetCheck.IdCovenantSet, got.CovenantSetCheck.IdData, got.CovenantSetCheck.Fulfils, got.CovenantSetCheck.FulfilsInFrequency,
                  got.CovenantSetCheck.IdApprover, got.CovenantSetCheck.ApproveDate, got.CovenantSetCheck.StateCode, got.CovenantSetCheck.StateName));
-            Assert.Equal(new[] { mIdSetCheck }, Rows(CovenantServices.GetCovenantSetChecks(DB, "CZ", mIdSet)).Select(r => Convert.ToInt64(r["IDCOVENANTSETCHECK"])));
+            Assert.Equal(new[] { mIdSetCheck }, Ids(CovenantServices.GetCovenantSetChecks(DB, "CZ", mIdSet), "IDCOVENANTSETCHECK"));
 
             long idCheck = Check("#A#", "GREATER", 1.5m, "THOUSAND");
             CovenantCheckInfo check = Result(idCheck);

@@ -13,11 +13,6 @@ namespace Covenants.Tests
     {
         private readonly DBLib DB = Open();
 
-        private long[] Ids(System.Data.DataSet ds, string column)
-        {
-            return Rows(ds).Select(r => Convert.ToInt64(r[column])).ToArray();
-        }
-
         private long InSegment(long idCovenant, long idSegment, long idTemplate, string doubleEntryAcc)
         {
             Sql(DB, "UPDATE COVENANT SET IDTEMPLATE = @TEMPLATE WHERE IDCOVENANT = @ID", "TEMPLATE", idTemplate, idCovenant);
@@ -41,12 +36,12 @@ namespace Covenants.Tests
             future.ValidFrom = DateTime.Now.AddDays(1);
             future.ValidTo = Util.MaxDate;
             long idFuture = future.MinusCheck(future.Save(1));
-            Assert.Contains(id, Covenant.GetCovenants(DB, "CZ", false).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r["IDCOVENANT"])));
-            Assert.DoesNotContain(idFuture, Covenant.GetCovenants(DB, "CZ", false).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r["IDCOVENANT"])));
-            Assert.Contains(idFuture, Covenant.GetCovenants(DB, "CZ", true).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r["IDCOVENANT"])));
+            Assert.Contains(id, Ids(Covenant.GetCovenants(DB, "CZ", false), "IDCOVENANT"));
+            Assert.DoesNotContain(idFuture, Ids(Covenant.GetCovenants(DB, "CZ", false), "IDCOVENANT"));
+            Assert.Contains(idFuture, Ids(Covenant.GetCovenants(DB, "CZ", true), "IDCOVENANT"));
 
             Assert.True(loaded.EndCovenant(1) > 0);
-            Assert.DoesNotContain(id, Covenant.GetCovenants(DB, "CZ", false).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r["IDCOVENANT"])));
+            Assert.DoesNotContain(id, Ids(Covenant.GetCovenants(DB, "CZ", false), "IDCOVENANT"));
         }
 
         [Fact]
@@ -64,8 +59,8 @@ namespace Covenants.Tests
             named.Save(1);
             Assert.Equal(new[] { a, b, other }, Ids(CovenantServices.GetCovenantsForSegment(DB, segment), "IDCOVENANT"));
             Assert.Equal(new[] { b, other }, Ids(CovenantServices.GetCovenantsForSegmentAndTemplate(DB, segment, 1), "IDCOVENANT"));
-            Assert.Equal(new[] { a, other }, Covenant.GetCovenantsForSegmentAndAcc(DB, segment, true).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r["IDCOVENANT"])));
-            Assert.Equal(new[] { b }, Covenant.GetCovenantsForSegmentAndAcc(DB, segment, false).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt64(r["IDCOVENANT"])));
+            Assert.Equal(new[] { a, other }, Ids(Covenant.GetCovenantsForSegmentAndAcc(DB, segment, true), "IDCOVENANT"));
+            Assert.Equal(new[] { b }, Ids(Covenant.GetCovenantsForSegmentAndAcc(DB, segment, false), "IDCOVENANT"));
         }
 
         [Fact]

@@ -57,16 +57,14 @@ namespace Covenants.Tests
             long expired = NewSet(DB, p2, "FINISHED", new DateTime(2020, 1, 1), new DateTime(2020, 12, 31));
             long canceled = NewSet(DB, p1, "CANCELED", DateTime.Today, DateTime.Today.AddYears(2));
 
-            Func<bool, bool, long[]> ids = (invalid, canceledToo) => Rows(CovenantServices.GetCovenantSets(DB, "CZ", p1 + "," + p2, invalid, canceledToo))
-                .Select(r => Convert.ToInt64(r["IDCOVENANTSET"])).ToArray();
+            Func<bool, bool, long[]> ids = (invalid, canceledToo) => Ids(CovenantServices.GetCovenantSets(DB, "CZ", p1 + "," + p2, invalid, canceledToo), "IDCOVENANTSET");
             Assert.Equal(new[] { current }, ids(false, false));
             Assert.Equal(new[] { current, expired }, ids(true, false));
             Assert.Equal(new[] { canceled, current, expired }, ids(true, true));
             var row = Rows(CovenantServices.GetCovenantSets(DB, "CZ", p1.ToString(), false, true)).First();
             Assert.Equal(("CANCELED", "Zrušeno"), (row["STATECODE"], row["STATE"]));
 
-            var forDate = Rows(CovenantServices.GetCovenantSetsForDate(DB, "CZ", p1, DateTime.Today.AddMonths(6)));
-            Assert.Equal(new[] { current }, forDate.Select(r => Convert.ToInt64(r["IDCOVENANTSET"])));
+            Assert.Equal(new[] { current }, Ids(CovenantServices.GetCovenantSetsForDate(DB, "CZ", p1, DateTime.Today.AddMonths(6)), "IDCOVENANTSET"));
             Assert.Empty(Rows(CovenantServices.GetCovenantSetsForDate(DB, "CZ", p1, DateTime.Today.AddYears(3))));
         }
 

@@ -12,11 +12,6 @@ namespace Covenants.Tests
     {
         private readonly DBLib DB = Open();
 
-        private static long[] Ids(System.Data.DataSet ds, string column)
-        {
-            return Rows(ds).Select(r => Convert.ToInt64(r[column])).ToArray();
-        }
-
         private long NewGroup(string code, bool isSystem)
         {
             ListGroupInfo group = new ListGroupInfo();

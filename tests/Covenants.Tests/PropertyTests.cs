@@ -35,11 +35,6 @@ namespace Covenants.Tests
             return Ok(CovenantServices.SaveProperty(DB, "CZ", property, 1, 2));
         }
 
-        private static long[] Ids(System.Data.DataSet ds, string column)
-        {
-            return Rows(ds).Select(r => Convert.ToInt64(r[column])).ToArray();
-        }
-
         [Fact]
         public void Languages_SaveGetListAndEnd()
         {

@@ -89,6 +89,20 @@ namespace Covenants.Tests
             return covenant.MinusCheck(covenant.Save(1));
         }
 
+        public static long[] Ids(DataSet ds, string column)
+        {
+            Assert.Single(ds.Tables);
+            return Ids(ds.Tables[0], column);
+        }
+
+        public static long[] Ids(DataTable table, string column)
+        {
+            long[] ids = new long[table.Rows.Count];
+            for (int i = 0; i < ids.Length; i++)
+                ids[i] = Convert.ToInt64(table.Rows[i][column]);
+            return ids;
+        }
+
         public static DataRow[] Rows(DataSet ds)
         {
             Assert.Single(ds.Tables);
