@@ -1383,7 +1383,7 @@ namespace cz.belletix.isor.Covenants
                     throw new baseException("Jazyk s tímto kódem již existuje.", -1001, lang);
                 if (language.IdLanguage > 0)
                     lang.BoolCheck(lang.Load(language.IdLanguage));
-                // SelfName is returned by GetLanguage but is not written here.
+                lang.SelfName = language.SelfName;
                 lang.IsSystemBool = language.IsSystem;
                 lang.Code = language.Code;
                 lang.Name = language.Name;
@@ -2883,7 +2883,7 @@ namespace cz.belletix.isor.Covenants
             baseRelationship rol = new baseRelationship(DB, codeLanguage, id0);
             // The query runs before the try, so its errors reach the caller. The array is sized to
             // the row count before any record is loaded.
-            dt = rol.GetRelationships(0, codeRoleType, codeRoleTypeGroup);
+            dt = rol.GetRelationships(0, codeRoleType, codeRoleTypeGroup, includeInvalid);
             res.GetRelationShips = new GetRelationShipInfo[dt.Rows.Count];
             try
             {
@@ -2931,7 +2931,7 @@ namespace cz.belletix.isor.Covenants
             baseRelationship rol = new baseRelationship(DB, codeLanguage, id1);
             // Same as GetRelationShipRoles, but with position 1, looking from the secondary
             // object.
-            dt = rol.GetRelationships(1, codeRoleType, codeRoleTypeGroup);
+            dt = rol.GetRelationships(1, codeRoleType, codeRoleTypeGroup, includeInvalid);
             res.GetRelationShips = new GetRelationShipInfo[dt.Rows.Count];
             try
             {

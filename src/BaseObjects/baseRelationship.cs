@@ -87,7 +87,7 @@ namespace cz.belletix.isor.BaseObjects
         /// </summary>
         public bool Load(int myPosition, long idObject, string codeRoleType, string codeRoleTypeGroup)
         {
-            DataTable data = GetRelationships(myPosition, idObject, codeRoleType, codeRoleTypeGroup);
+            DataTable data = GetRelationships(myPosition, idObject, codeRoleType, codeRoleTypeGroup, false);
             return data.Rows.Count > 0 && Load(Convert.ToInt64(data.Rows[0]["IDRELATIONSHIPROLE"]));
         }
 
@@ -132,7 +132,7 @@ namespace cz.belletix.isor.BaseObjects
         {
             try
             {
-                foreach (DataRow row in GetRelationships(myPosition, codeRoleType, codeRoleTypeGroup).Rows)
+                foreach (DataRow row in GetRelationships(myPosition, codeRoleType, codeRoleTypeGroup, false).Rows)
                 {
                     BoolCheck(Load(Convert.ToInt64(row["IDRELATIONSHIPROLE"])));
                     ValidTo = DateTime.Now.AddSeconds(-1);
@@ -148,25 +148,26 @@ namespace cz.belletix.isor.BaseObjects
         }
 
         /// <summary>
-        /// The valid relationships of the type with the constructor's object at myPosition.
+        /// The relationships of the type with the constructor's object at myPosition, valid now unless includeInvalid.
         /// </summary>
-        public DataTable GetRelationships(int myPosition, string codeRoleType, string codeRoleTypeGroup)
+        public DataTable GetRelationships(int myPosition, string codeRoleType, string codeRoleTypeGroup, bool includeInvalid)
         {
-            return GetRelationships(myPosition, mIdObject, codeRoleType, codeRoleTypeGroup);
+            return GetRelationships(myPosition, mIdObject, codeRoleType, codeRoleTypeGroup, includeInvalid);
         }
 
-        private DataTable GetRelationships(int myPosition, long idObject, string codeRoleType, string codeRoleTypeGroup)
+        private DataTable GetRelationships(int myPosition, long idObject, string codeRoleType, string codeRoleTypeGroup, bool includeInvalid)
         {
             ParameterCollection pars = new ParameterCollection(DB);
             pars.AddLong("ID", idObject);
             pars.AddString("ROLETYPE", codeRoleType);
             pars.AddString("ROLETYPEGROUP", codeRoleTypeGroup);
+            pars.AddString("ALL", includeInvalid ? "Y" : "N");
             pars.AddDateTime("NOW", DateTime.Now);
             return DB.GetDataTable(@"SELECT t.* FROM ID_RELATIONSHIPROLE t
                 JOIN ID_ROLETYPE rt ON rt.IDROLETYPE = t.IDROLETYPE
                 JOIN ID_ROLETYPEGROUP g ON g.IDROLETYPEGROUP = rt.IDROLETYPEGROUP
                 WHERE t.ID" + (myPosition == 0 ? "0" : "1") + @" = @ID AND rt.CODE = @ROLETYPE AND g.CODE = @ROLETYPEGROUP
-                AND @NOW BETWEEN t.VALIDFROM AND t.VALIDTO ORDER BY t.IDRELATIONSHIPROLE", pars);
+                AND (@ALL = 'Y' OR @NOW BETWEEN t.VALIDFROM AND t.VALIDTO) ORDER BY t.IDRELATIONSHIPROLE", pars);
         }
     }
 }

@@ -122,6 +122,9 @@ namespace Covenants.Tests
             Assert.True(CovenantServices.GetIdRelationShipRoleByCode(DB, owner, a, "NEW_VERSION", "VERSIONING", false).Failed);
             Assert.False(CovenantServices.GetIdRelationShipRoleByCode(DB, owner, a, "NEW_VERSION", "VERSIONING", true).Failed);
             Assert.Equal(new[] { toB }, CovenantServices.GetRelationShipRoles(DB, "CZ", owner, "NEW_VERSION", "VERSIONING", false).GetRelationShips.Select(r => r.IdRelationShipRole));
+            Assert.Equal(new[] { ab, again, toB, toList }, CovenantServices.GetRelationShipRoles(DB, "CZ", owner, "NEW_VERSION", "VERSIONING", true).GetRelationShips.Select(r => r.IdRelationShipRole));
+            Assert.Empty(CovenantServices.GetRelationShipRolesSecondary(DB, "CZ", a, "NEW_VERSION", "VERSIONING", false).GetRelationShips);
+            Assert.Equal(new[] { ab, again }, CovenantServices.GetRelationShipRolesSecondary(DB, "CZ", a, "NEW_VERSION", "VERSIONING", true).GetRelationShips.Select(r => r.IdRelationShipRole));
             Assert.False(CovenantServices.EndRelationShipRoles(DB, owner, "NEW_VERSION", "VERSIONING", 1).Failed);
             Assert.Empty(CovenantServices.GetRelationShipRoles(DB, "CZ", owner, "NEW_VERSION", "VERSIONING", false).GetRelationShips);
             Assert.True(CovenantServices.GetIdRelationShipRole(DB, owner, b, 202, false).Failed);

@@ -17,6 +17,7 @@ namespace Covenants.Tests
             LanguageInfo language = new LanguageInfo();
             language.Code = code;
             language.Name = "Jazyk " + code;
+            language.SelfName = "Vlastní " + code;
             language.IsSystem = isSystem;
             language.ValidFrom = DateTime.Now.AddDays(-1);
             language.ValidTo = cz.belletix.isor.Utils.Util.MaxDate;
@@ -42,7 +43,11 @@ namespace Covenants.Tests
             long id = NewLanguage(code, false);
             GetLanguageResult cz = CovenantServices.GetLanguage(DB, "CZ", 1);
             Assert.Equal(("CZ", "Czech", "Čeština", true), (cz.Language.Code, cz.Language.Name, cz.Language.SelfName, cz.Language.IsSystem));
-            Assert.Equal((code, "Jazyk " + code, false), (CovenantServices.GetLanguage(DB, "CZ", id).Language.Code, CovenantServices.GetLanguage(DB, "CZ", id).Language.Name, CovenantServices.GetLanguage(DB, "CZ", id).Language.IsSystem));
+            LanguageInfo saved = CovenantServices.GetLanguage(DB, "CZ", id).Language;
+            Assert.Equal((code, "Jazyk " + code, "Vlastní " + code, false), (saved.Code, saved.Name, saved.SelfName, saved.IsSystem));
+            saved.SelfName = "Jiný " + code;
+            Assert.Equal(id, Ok(CovenantServices.SaveLanguage(DB, "CZ", saved, 1, 2)));
+            Assert.Equal("Jiný " + code, CovenantServices.GetLanguage(DB, "CZ", id).Language.SelfName);
             LanguageInfo duplicate = new LanguageInfo();
             duplicate.Code = code;
             Assert.Equal("Jazyk s tímto kódem již existuje.", CovenantServices.SaveLanguage(DB, "CZ", duplicate, 1, 2).ErrorText);
