@@ -253,7 +253,7 @@ namespace cz.belletix.isor.Covenants
             }
             catch (Exception ex)
             {
-                try { DB.RollbackTransaction(); }
+                try { if (commit) DB.RollbackTransaction(); }
                 catch { }
                 mLastError = ex;
                 return -1001;

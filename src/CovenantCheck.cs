@@ -192,8 +192,8 @@ namespace cz.belletix.isor.Covenants
             if (!mIsChanged && !saveAlways)
                 return 0;
 
-            // Commits only when this call opened the transaction, so an enclosing caller's
-            // transaction is left for that caller to finish.
+            // Commits or rolls back only when this call opened the transaction, so an enclosing
+            // caller's transaction is left for that caller to finish.
             bool saveLocalTransaction = DB.BeginTransaction();
 
             try
@@ -216,7 +216,7 @@ namespace cz.belletix.isor.Covenants
                 // A rollback failure is swallowed so that mLastError keeps the original exception.
                 try
                 {
-                    DB.RollbackTransaction();
+                    if (saveLocalTransaction) DB.RollbackTransaction();
                 }
                 catch
                 {

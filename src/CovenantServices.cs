@@ -1029,10 +1029,11 @@ namespace cz.belletix.isor.Covenants
 			// elsewhere.
 			CovenantSetCheck cs = new CovenantSetCheck(DB, "CZ");
 			var res = new SaveResult();
+			bool insideTransaction = false;
 			try
 			{
 				// začátek transakce
-				bool insideTransaction = cs.DB.BeginTransaction();
+				insideTransaction = cs.DB.BeginTransaction();
 				
 				cs.BoolCheck(cs.Load(idCovenantSetCheck));
 				// The reported values are indexed by item Code. If two items share a code, the
@@ -1065,7 +1066,7 @@ namespace cz.belletix.isor.Covenants
 				res.IdSavedObject = Int64.MinValue;
 				res.ErrorText = ex.Message;
 				log.Debug(GetLogMessage("CalculateCovenantSetCheck", ex, idCovenantSetCheck, dataItemValues, busYearStart, dataEndDate, idUser, idPlace));
-				cs.DB.RollbackTransaction();
+				if (insideTransaction) cs.DB.RollbackTransaction();
 				return res;
 			}
 		}
@@ -1348,7 +1349,7 @@ namespace cz.belletix.isor.Covenants
                 // error text.
                 try
                 {
-                    DB.RollbackTransaction();
+                    if (insideTransaction) DB.RollbackTransaction();
                 }
                 catch
                 {

@@ -235,8 +235,8 @@ namespace cz.belletix.isor.Covenants
 		{
 			List<string> ids = new List<string>();
 			// A null idPartners is treated as empty, and parts that do not parse as integers are
-			// dropped, so only digits reach the IN list. If no part parses, the list is empty and
-			// the query is not valid SQL.
+			// dropped, so only digits reach the IN list. If no part parses, the list holds NULL
+			// alone and no row comes back.
 			foreach (string part in (idPartners ?? string.Empty).Split(','))
 			{
 				long idPartner;
@@ -253,7 +253,7 @@ namespace cz.belletix.isor.Covenants
 							NULL as HASPARTNERSUCCESOR,
 							NULL as ISPARTNEROBSOLETE
 							FROM COVENANTSET t
-							WHERE t.IdPartner IN (" + string.Join(",", ids) + ")";
+							WHERE t.IdPartner IN (" + (ids.Count > 0 ? string.Join(",", ids) : "NULL") + ")";
 
 			ParameterCollection prms = new ParameterCollection(DBLib);
 			prms.AddString("CodeLanguage", codeLanguage);
@@ -281,8 +281,8 @@ namespace cz.belletix.isor.Covenants
 		}
 
 		/// <summary>
-		/// Returns only FINISHED sets of the partner whose validity covers the given day. Finish
-		/// uses it to find the predecessor to close.
+		/// Returns only FINISHED sets of the partner whose validity covers the given day; a set with
+		/// no end date covers every day from its start. Finish uses it to find the predecessor to close.
 		/// </summary>
 		public static DataTable GetCovenantSetsForDate(DBLib DBLib, long idPartner, string codeLanguage, DateTime date)
 		{
@@ -291,7 +291,7 @@ namespace cz.belletix.isor.Covenants
 							FROM COVENANTSET t
 							WHERE t.IdPartner = @IdPartner
                               AND GetObjectStateCode(t.IDCOVENANTSET) = 'FINISHED'
-							  AND TRUNC(@VALIDDATE) BETWEEN t.VALIDFROM AND t.VALIDTO";
+							  AND TRUNC(@VALIDDATE) BETWEEN t.VALIDFROM AND NVL(t.VALIDTO, TRUNC(@VALIDDATE))";
 
 			ParameterCollection prms = new ParameterCollection(DBLib);
 			prms.AddString("CodeLanguage", codeLanguage);
@@ -407,8 +407,8 @@ namespace cz.belletix.isor.Covenants
 			}
 			catch (Exception ex)
 			{
-				// if error occures then rollback all data to state before beginning of transsaction
-				try { this.DB.RollbackTransaction(); }
+				// if error occures then rollback all data to state before beginning of transsaction, when this call began it
+				try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
 				catch {}
 				this.mLastError = ex;
 				// -1001 marks failure. The exception is kept in mLastError rather than thrown.
@@ -508,7 +508,7 @@ namespace cz.belletix.isor.Covenants
 					{
 						CovenantSet previous = new CovenantSet(this.DB, this.CodeLanguage, id);
 						previous.ValidTo = ((DateTime)this.ValidFrom).AddDays(-1);
-						previous.Save(iDUser);
+						previous.MinusCheck(previous.Save(iDUser));
 					}
 				}
 				
@@ -526,8 +526,8 @@ namespace cz.belletix.isor.Covenants
 			}
 			catch (Exception ex)
 			{
-				// if error occures then rollback all data to state before beginning of transsaction
-				try { this.DB.RollbackTransaction(); }
+				// if error occures then rollback all data to state before beginning of transsaction, when this call began it
+				try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
 				catch {}
 				this.mLastError = ex;
 				return -1001;
@@ -621,8 +621,8 @@ namespace cz.belletix.isor.Covenants
 					// new set, with the current partner and the successor.
 					this.DB.ExecuteProcedure("PAC_PARTNER_FUSION.FusionByCovenantSet", execPrms);
 
-					// This commit runs even when the transaction was opened by an outer caller.
-					this.DB.CommitTransaction();
+					// Commits only when this call opened the transaction.
+					if (isAlreadyInTrans) this.DB.CommitTransaction();
 				}
 
 				if (isAlreadyInTrans) this.DB.CommitTransaction();
@@ -631,8 +631,8 @@ namespace cz.belletix.isor.Covenants
 			}
 			catch (Exception ex)
 			{
-				// if error occures then rollback all data to state before beginning of transsaction
-				try { this.DB.RollbackTransaction(); }
+				// if error occures then rollback all data to state before beginning of transsaction, when this call began it
+				try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
 				catch {}
 				this.mLastError = ex;
 				return -1001;

@@ -162,8 +162,8 @@ namespace cz.belletix.isor.Covenants
             }
             catch (Exception ex)
             {
-                // if error occures then rollback all data to state before beginning of transsaction
-                try { this.DB.RollbackTransaction(); }
+                // if error occures then rollback all data to state before beginning of transsaction, when this call began it
+                try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
                 catch { }
                 this.mLastError = ex;
                 return -1001;

@@ -208,7 +208,7 @@ namespace cz.belletix.isor.Covenants
                 try
                 {
                     // An error here is ignored so that the original exception stays in mLastError.
-                    DB.RollbackTransaction();
+                    if (beginTransaction) DB.RollbackTransaction();
                 }
                 catch { }
                 mLastError = e;

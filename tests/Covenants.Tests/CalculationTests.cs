@@ -136,6 +136,12 @@ namespace Covenants.Tests
             Assert.Equal(new[] { "M", "I", "M", "M", "C", "A" }, new[] { missing, valueSymbol, syntax, divideByZero, currency, noLimit }.Select(id => Result(id).Fulfils));
             Assert.Null(Result(noLimit).EvaluatedValueDiff);
             Assert.Equal("I", CovenantServices.GetCovenantSetCheck(DB, "CZ", mIdSetCheck).CovenantSetCheck.Fulfils);
+
+            DB.BeginTransaction();
+            long kept = NewSet(DB, Unique(), "INPROCESS", null, null);
+            Assert.True(CovenantServices.CalculateCovenantSetCheck(DB, -5, new DataItemValueInfo[0], new DateTime(2025, 4, 1), new DateTime(2025, 6, 30), 1, 2).Failed);
+            DB.CommitTransaction();
+            Assert.False(CovenantServices.GetCovenantSet(DB, "CZ", kept).Failed);
         }
     }
 }

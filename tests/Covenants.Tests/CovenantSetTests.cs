@@ -78,6 +78,13 @@ namespace Covenants.Tests
             Assert.Equal("FINISHED", CovenantServices.GetObjectStateCode(DB, id));
             Assert.Equal(ListId(DB, "FINISHED", "OBJECTSTATE"), CovenantServices.GetIdStateByCode(DB, "FINISHED"));
             Assert.Equal(-1, CovenantServices.GetIdStateByCode(DB, "NONE"));
+
+            // A failed save inside the caller's transaction leaves that transaction to the caller.
+            DB.BeginTransaction();
+            long kept = NewSet(DB, Unique(), "INPROCESS", null, null);
+            Assert.True(CovenantServices.SaveCovenantSet(DB, "CZ", SetInfo(Unique(), "NONE", null, null), 1, 2).Failed);
+            DB.CommitTransaction();
+            Assert.False(CovenantServices.GetCovenantSet(DB, "CZ", kept).Failed);
         }
     }
 }

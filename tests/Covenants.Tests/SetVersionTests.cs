@@ -28,6 +28,11 @@ namespace Covenants.Tests
             Assert.Equal(new DateTime(2026, 6, 30), CovenantServices.GetCovenantSet(DB, "CZ", next).CovenantSet.ValidTo);
             Assert.Equal(new DateTime(2025, 12, 31), CovenantServices.GetCovenantSet(DB, "CZ", otherPartners).CovenantSet.ValidTo);
             Assert.Equal("Dokončení CovenantSet", CovenantServices.GetLog(DB, next, "Dokončení CovenantSet").Log.Operation);
+
+            long p3 = Unique();
+            long openEnded = NewSet(DB, p3, "FINISHED", new DateTime(2025, 1, 1), null);
+            Ok(CovenantServices.FinishCovenantSet(DB, "CZ", NewSet(DB, p3, "INPROCESS", null, null), new DateTime(2025, 7, 1), new DateTime(2026, 6, 30), 1, 2));
+            Assert.Equal(new DateTime(2025, 6, 30), CovenantServices.GetCovenantSet(DB, "CZ", openEnded).CovenantSet.ValidTo);
         }
 
         [Fact]
@@ -78,6 +83,10 @@ namespace Covenants.Tests
             long moved = Ok(CovenantServices.CloneCovenantSet(DB, "CZ", idSet, successor, 1, 2));
             Assert.Equal(successor, CovenantServices.GetCovenantSet(DB, "CZ", moved).CovenantSet.IdPartner);
             Assert.Equal(p, CovenantServices.GetCovenantSet(DB, "CZ", idSet).CovenantSet.IdPartner);
+            DB.BeginTransaction();
+            long undone = Ok(CovenantServices.CloneCovenantSet(DB, "CZ", idSet, successor, 1, 2));
+            DB.RollbackTransaction();
+            Assert.True(CovenantServices.GetCovenantSet(DB, "CZ", undone).Failed);
             Assert.True(CovenantServices.CloneCovenantSet(DB, "CZ", -3, 0, 1, 2).Failed);
         }
     }
