@@ -1029,11 +1029,11 @@ namespace cz.belletix.isor.Covenants
 			// elsewhere.
 			CovenantSetCheck cs = new CovenantSetCheck(DB, "CZ");
 			var res = new SaveResult();
-			bool insideTransaction = false;
+			bool beginTransaction = false;
 			try
 			{
 				// začátek transakce
-				insideTransaction = cs.DB.BeginTransaction();
+				beginTransaction = cs.DB.BeginTransaction();
 				
 				cs.BoolCheck(cs.Load(idCovenantSetCheck));
 				// The reported values are indexed by item Code. If two items share a code, the
@@ -1057,7 +1057,7 @@ namespace cz.belletix.isor.Covenants
 				res.IdSavedObject = idCovenantSetCheck;
 				res.Failed = false;
 				// konec transakce
-				if (insideTransaction) cs.DB.CommitTransaction();
+				if (beginTransaction) cs.DB.CommitTransaction();
 				return res;
 			}
 			catch (Exception ex)
@@ -1066,7 +1066,7 @@ namespace cz.belletix.isor.Covenants
 				res.IdSavedObject = Int64.MinValue;
 				res.ErrorText = ex.Message;
 				log.Debug(GetLogMessage("CalculateCovenantSetCheck", ex, idCovenantSetCheck, dataItemValues, busYearStart, dataEndDate, idUser, idPlace));
-				if (insideTransaction) cs.DB.RollbackTransaction();
+				if (beginTransaction) cs.DB.RollbackTransaction();
 				return res;
 			}
 		}
@@ -1334,11 +1334,11 @@ namespace cz.belletix.isor.Covenants
             SaveResult res = new SaveResult();
             // The transaction opens outside the try, so a failure to begin it reaches the caller
             // as an exception.
-            var insideTransaction = DB.BeginTransaction();
+            var beginTransaction = DB.BeginTransaction();
             try
             {
                 long id = baseObject.SetName(DB, codeLanguage, idObject, name, idUser, idPlace);
-                if (insideTransaction) DB.CommitTransaction();
+                if (beginTransaction) DB.CommitTransaction();
                 res.Failed = false;
                 res.IdSavedObject = id;
                 return res;
@@ -1349,7 +1349,7 @@ namespace cz.belletix.isor.Covenants
                 // error text.
                 try
                 {
-                    if (insideTransaction) DB.RollbackTransaction();
+                    if (beginTransaction) DB.RollbackTransaction();
                 }
                 catch
                 {

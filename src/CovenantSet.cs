@@ -372,7 +372,7 @@ namespace cz.belletix.isor.Covenants
 			// not treat 0 as a failure.
 			if (!this.mIsChanged && !saveAlways) return 0;
 
-			bool isAlreadyInTrans = this.DB.BeginTransaction();
+			bool beginTransaction = this.DB.BeginTransaction();
 			try
 			{
 				// A missing code is generated inside the transaction as FC/year/two-digit-month/
@@ -396,7 +396,7 @@ namespace cz.belletix.isor.Covenants
 				}
 
 				// commit
-				if (isAlreadyInTrans) this.DB.CommitTransaction();
+				if (beginTransaction) this.DB.CommitTransaction();
 
 				// Clearing flags
 				this.mIsChanged = false;
@@ -408,7 +408,7 @@ namespace cz.belletix.isor.Covenants
 			catch (Exception ex)
 			{
 				// if error occures then rollback all data to state before beginning of transsaction, when this call began it
-				try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
+				try { if (beginTransaction) this.DB.RollbackTransaction(); }
 				catch {}
 				this.mLastError = ex;
 				// -1001 marks failure. The exception is kept in mLastError rather than thrown.
@@ -494,7 +494,7 @@ namespace cz.belletix.isor.Covenants
 
         public long Finish(long iDUser)
 		{
-			bool isAlreadyInTrans = this.DB.BeginTransaction();
+			bool beginTransaction = this.DB.BeginTransaction();
 			try 
 			{		
 				// Set to all sets with name validTo == validFrom - 1 day for this partner
@@ -516,7 +516,7 @@ namespace cz.belletix.isor.Covenants
 				this.StateCode = "FINISHED";
 				this.mID = base.Save(iDUser);
 
-				if (isAlreadyInTrans) this.DB.CommitTransaction();
+				if (beginTransaction) this.DB.CommitTransaction();
 
 				// Clearing flags
 				this.mIsChanged = false;
@@ -527,7 +527,7 @@ namespace cz.belletix.isor.Covenants
 			catch (Exception ex)
 			{
 				// if error occures then rollback all data to state before beginning of transsaction, when this call began it
-				try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
+				try { if (beginTransaction) this.DB.RollbackTransaction(); }
 				catch {}
 				this.mLastError = ex;
 				return -1001;
@@ -536,7 +536,7 @@ namespace cz.belletix.isor.Covenants
 
 		public long Clone(long idUser, long idPartnerSuccessor)
 		{
-			bool isAlreadyInTrans = this.DB.BeginTransaction();
+			bool beginTransaction = this.DB.BeginTransaction();
 			try 
 			{				
 				// Clone this CovenantSet with properties, name and status
@@ -622,17 +622,17 @@ namespace cz.belletix.isor.Covenants
 					this.DB.ExecuteProcedure("PAC_PARTNER_FUSION.FusionByCovenantSet", execPrms);
 
 					// Commits only when this call opened the transaction.
-					if (isAlreadyInTrans) this.DB.CommitTransaction();
+					if (beginTransaction) this.DB.CommitTransaction();
 				}
 
-				if (isAlreadyInTrans) this.DB.CommitTransaction();
+				if (beginTransaction) this.DB.CommitTransaction();
 
 				return newCluster.ID;
 			}
 			catch (Exception ex)
 			{
 				// if error occures then rollback all data to state before beginning of transsaction, when this call began it
-				try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
+				try { if (beginTransaction) this.DB.RollbackTransaction(); }
 				catch {}
 				this.mLastError = ex;
 				return -1001;

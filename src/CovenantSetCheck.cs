@@ -142,7 +142,7 @@ namespace cz.belletix.isor.Covenants
 		{
 			if (!this.mIsChanged && !saveAlways) return 0;
 
-			bool isAlreadyInTrans = this.DB.BeginTransaction();
+			bool beginTransaction = this.DB.BeginTransaction();
             try
             {
                 this.mID = base.Save(saveAlways, iDUser);
@@ -152,7 +152,7 @@ namespace cz.belletix.isor.Covenants
                 }
 
                 // commit
-                if (isAlreadyInTrans) this.DB.CommitTransaction();
+                if (beginTransaction) this.DB.CommitTransaction();
 
                 // Clearing flags
                 this.mIsChanged = false;
@@ -163,7 +163,7 @@ namespace cz.belletix.isor.Covenants
             catch (Exception ex)
             {
                 // if error occures then rollback all data to state before beginning of transsaction, when this call began it
-                try { if (isAlreadyInTrans) this.DB.RollbackTransaction(); }
+                try { if (beginTransaction) this.DB.RollbackTransaction(); }
                 catch { }
                 this.mLastError = ex;
                 return -1001;
