@@ -540,35 +540,35 @@ namespace cz.belletix.isor.Covenants
 			try 
 			{				
 				// Clone this CovenantSet with properties, name and status
-				CovenantSet newCluster;
-				newCluster = new CovenantSet(this.DB, this.CodeLanguage);
-				newCluster.IdPlace = this.IdPlace;
+				CovenantSet newSet;
+				newSet = new CovenantSet(this.DB, this.CodeLanguage);
+				newSet.IdPlace = this.IdPlace;
 
 				// From this object
-				newCluster.AccountingInterval = this.AccountingInterval;
-				newCluster.BusinessYearStart = this.BusinessYearStart;
+				newSet.AccountingInterval = this.AccountingInterval;
+				newSet.BusinessYearStart = this.BusinessYearStart;
 				// An empty code makes Save generate a fresh FC code, so the clone never shares the
 				// source's code.
-				newCluster.Code = string.Empty;
-				newCluster.EWS = this.EWS;
-				newCluster.IdAM = this.IdAM;
-				newCluster.IdDataTemplate = this.IdDataTemplate;
-				newCluster.IdFrequency = this.IdFrequency;
-				newCluster.IdPartner = this.IdPartner;
-				newCluster.IdSegment = this.IdSegment;
-				newCluster.Name = this.Name;
-				newCluster.Review = this.Review;
+				newSet.Code = string.Empty;
+				newSet.EWS = this.EWS;
+				newSet.IdAM = this.IdAM;
+				newSet.IdDataTemplate = this.IdDataTemplate;
+				newSet.IdFrequency = this.IdFrequency;
+				newSet.IdPartner = this.IdPartner;
+				newSet.IdSegment = this.IdSegment;
+				newSet.Name = this.Name;
+				newSet.Review = this.Review;
 				// The new version starts as INPROCESS with no validity dates. It becomes active
 				// only once it is finished.
-				newCluster.StateCode = "INPROCESS";
-				newCluster.Ultim = this.Ultim;
-				newCluster.UltimAccountingInterval = this.UltimAccountingInterval;
+				newSet.StateCode = "INPROCESS";
+				newSet.Ultim = this.Ultim;
+				newSet.UltimAccountingInterval = this.UltimAccountingInterval;
 
-				newCluster.ValidFrom = null;
-				newCluster.ValidTo = null;
+				newSet.ValidFrom = null;
+				newSet.ValidTo = null;
 
-				// Save it and binding with this cluster via Relation type 
-				long newId = newCluster.Save(idUser);
+				// Save it and binding with this set via Relation type 
+				long newId = newSet.Save(idUser);
 				if (newId <= 0) throw new Exception("CovenantSet save failed.");
 
 				// Links the new set to this one as its NEW_VERSION, so the version history can be
@@ -589,7 +589,7 @@ namespace cz.belletix.isor.Covenants
 					inset.Description = loaded.Description;
 					inset.CheckDate = loaded.CheckDate;
 					inset.IdCovenant = loaded.IdCovenant;
-					inset.IdCovenantSet = newCluster.ID;
+					inset.IdCovenantSet = newSet.ID;
 					inset.IdCurrency = loaded.IdCurrency;
 					inset.IdCheckFrequency = loaded.IdCheckFrequency;
 					inset.IdOperator = loaded.IdOperator;
@@ -613,8 +613,8 @@ namespace cz.belletix.isor.Covenants
 				if (idPartnerSuccessor > 0)
 				{
 					ParameterCollection execPrms = new ParameterCollection(this.DB);
-					execPrms.AddLong("aIdCovenantSet", newCluster.ID);
-					execPrms.AddLong("aIdPartner", newCluster.IdPartner);
+					execPrms.AddLong("aIdCovenantSet", newSet.ID);
+					execPrms.AddLong("aIdPartner", newSet.IdPartner);
 					execPrms.AddLong("aIdSuccessor", idPartnerSuccessor);
 
 					// This runs only when a successor partner is given. The procedure works on the
@@ -627,7 +627,7 @@ namespace cz.belletix.isor.Covenants
 
 				if (beginTransaction) this.DB.CommitTransaction();
 
-				return newCluster.ID;
+				return newSet.ID;
 			}
 			catch (Exception ex)
 			{
