@@ -103,7 +103,7 @@ namespace cz.belletix.isor.Covenants
 
         public static DataTable GetCovenants(DBLib DBLib, string codeLanguage, bool includeNonvalid)
         {
-            string cnt0 = "SELECT t.* FROM COVENANT t";
+            string sql = "SELECT t.* FROM COVENANT t";
             ParameterCollection pars = new ParameterCollection(DBLib);
             pars.AddString("LANGUAGE", codeLanguage);
 
@@ -111,11 +111,11 @@ namespace cz.belletix.isor.Covenants
             // and future ones too.
             if (!includeNonvalid)
             {
-                cnt0 += " WHERE @NOW BETWEEN t.VALIDFROM AND t.VALIDTO";
+                sql += " WHERE @NOW BETWEEN t.VALIDFROM AND t.VALIDTO";
                 pars.AddDateTime("NOW", DateTime.Now);
             }
 
-            return DBLib.GetDataTable(cnt0, pars);
+            return DBLib.GetDataTable(sql, pars);
         }
 
 
@@ -124,7 +124,7 @@ namespace cz.belletix.isor.Covenants
             // A covenant belongs to a segment through a COVENANT_SEGMENT relationship. Both the
             // relationship and the covenant must be valid now. Code 'OTHER' sorts last and the
             // rest sort by name.
-            string cnt0 = @"SELECT t.* FROM COVENANT t
+            string sql = @"SELECT t.* FROM COVENANT t
 							JOIN id_relationshiprole r ON r.id0 = t.idcovenant
 							JOIN id_roletype rt ON rt.idroletype = r.idroletype
 							WHERE @NOW BETWEEN r.validfrom AND r.validto
@@ -137,7 +137,7 @@ namespace cz.belletix.isor.Covenants
             ParameterCollection pars = new ParameterCollection(DBLib);
             pars.AddLong("IDSEGMENT", idSegment);
             pars.AddDateTime("NOW", DateTime.Now);
-            return DBLib.GetDataTable(cnt0, pars);
+            return DBLib.GetDataTable(sql, pars);
         }
 
 
@@ -145,7 +145,7 @@ namespace cz.belletix.isor.Covenants
 		{
 			// Same as GetCovenantsForSegment, narrowed to covenants whose DoubleEntryAcc is 'Y' or
 			// 'N' to match the flag.
-			string cnt0 = @"SELECT t.* FROM COVENANT t
+			string sql = @"SELECT t.* FROM COVENANT t
 							JOIN id_relationshiprole r ON r.id0 = t.idcovenant
 							JOIN id_roletype rt ON rt.idroletype = r.idroletype
 							WHERE @NOW BETWEEN r.validfrom AND r.validto
@@ -160,14 +160,14 @@ namespace cz.belletix.isor.Covenants
 			pars.AddLong("IDSEGMENT", idSegment);
 			pars.AddDateTime("NOW", DateTime.Now);
 			pars.AddString("DOUBLEENTRYACCOUNTING", DoubleEntryAcc ? 'Y' : 'N');
-			return DBLib.GetDataTable(cnt0, pars);
+			return DBLib.GetDataTable(sql, pars);
 		}
 
 		public static DataTable GetCovenantsForSegmentAndTemplate(DBLib DBLib, long idSegment, long idTemplate)
         {
             // Same as GetCovenantsForSegment, narrowed to one template. Both 'OTHER' and
             // '2016_OTHER' sort last.
-            string cnt0 = @"SELECT t.* FROM COVENANT t
+            string sql = @"SELECT t.* FROM COVENANT t
 							JOIN id_relationshiprole r ON r.id0 = t.idcovenant
 							JOIN id_roletype rt ON rt.idroletype = r.idroletype
 							WHERE @NOW BETWEEN r.validfrom AND r.validto
@@ -182,13 +182,13 @@ namespace cz.belletix.isor.Covenants
             pars.AddLong("IDTEMPLATE", idTemplate);
             pars.AddLong("IDSEGMENT", idSegment);
             pars.AddDateTime("NOW", DateTime.Now);
-            return DBLib.GetDataTable(cnt0, pars);
+            return DBLib.GetDataTable(sql, pars);
         }
 
 
         public static long GetIdCovenantByCode(DBLib DBLib, string codeCovenant)
         {
-            string cnt0 = (
+            string sql = (
                         @"SELECT IDCOVENANT
                            FROM COVENANT t WHERE t.CODE = @CODE"
                         );
@@ -197,7 +197,7 @@ namespace cz.belletix.isor.Covenants
             ParameterCollection pars = new ParameterCollection(DBLib);
             pars.AddString("CODE", codeCovenant);
 
-            DataTable data = DBLib.GetDataTable(cnt0, pars);
+            DataTable data = DBLib.GetDataTable(sql, pars);
 
             // A missing code and a code held by several rows both give -1.
             if (data.Rows.Count == 1)

@@ -226,7 +226,7 @@ namespace cz.belletix.isor.Covenants
         public bool LoadByIds(long idCovenantSet, long idCovenant, bool isInternal)
         {
 
-            string cnt0 = (
+            string sql = (
                         @"SELECT t.IDCOVENANTINSET
 							FROM COVENANTINSET t
 							WHERE t.IDCOVENANT = @IDCOV AND t.IDCOVENANTSET = @IDSET AND ISINTERNAL = @ISINTERNAL"
@@ -238,7 +238,7 @@ namespace cz.belletix.isor.Covenants
             pars.AddLong("IDSET", idCovenantSet);
             pars.AddString("ISINTERNAL", isInternal ? "Y" : "N");
 
-            DataTable data = DB.GetDataTable(cnt0, pars);
+            DataTable data = DB.GetDataTable(sql, pars);
 
             // Exactly one matching row is required. None or several rows return false without
             // calling Load.
