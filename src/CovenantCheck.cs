@@ -242,7 +242,6 @@ namespace cz.belletix.isor.Covenants
             Covenant covenant = new Covenant(DB, CodeLanguage, covInSet.IdCovenant);
 
             Boolean mathError = false, itemValueError = false;
-            Boolean targetunavailable = false;
             Boolean unitsUnequal = false;
             Boolean currenciesInBadFormat = false;
 

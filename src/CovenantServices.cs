@@ -296,9 +296,8 @@ namespace cz.belletix.isor.Covenants
 				// overwritten, both flags would always be false and the clean-up step would never
 				// run.
 				bool changedSegment = cs.IdSegment != null && cs.IdSegment != covenantSetInfo.IdSegment;
-				// A stored template ID of zero or less never counts as changed. The incoming value
-				// is converted to long before it is compared.
-				bool changedTemplate = cs.IdDataTemplate > 0 && cs.IdDataTemplate != Convert.ToInt64(covenantSetInfo.IdDataTemplate);
+				// A stored template ID of zero or less never counts as changed.
+				bool changedTemplate = cs.IdDataTemplate > 0 && cs.IdDataTemplate != covenantSetInfo.IdDataTemplate;
 				cs.AccountingInterval = covenantSetInfo.AccountingInterval;
 				cs.BusinessYearStart = covenantSetInfo.BusinessYearStart;
 				cs.Code = covenantSetInfo.Code;
@@ -1135,10 +1134,8 @@ namespace cz.belletix.isor.Covenants
 		public static long GetIdScaleByCode(DBLib DB, string code)
 		{
 			log.Debug("GetIdScaleByCode");
-			long id;
-			 // There is no try and no logging; lookup errors go straight to the caller.
-			 id = Scale.GetIdScaleByCode(DB, code);
-			return id;
+			// There is no try and no logging; lookup errors go straight to the caller.
+			return Scale.GetIdScaleByCode(DB, code);
 		}
 
 		#endregion Business Units (scales)
@@ -1177,9 +1174,7 @@ namespace cz.belletix.isor.Covenants
 		public static long GetIdUnitByCode(DBLib DB, string code)
 		{
 			log.Debug("GetIdUnitByCode");
-			long id;
-			id = Unit.GetIdUnitByCode(DB, code);
-			return id;
+			return Unit.GetIdUnitByCode(DB, code);
 		}
 
 		#endregion Currency Units
@@ -2880,11 +2875,10 @@ namespace cz.belletix.isor.Covenants
         public static GetRelationShipsResult GetRelationShipRoles(DBLib DB, string codeLanguage, long id0, string codeRoleType, string codeRoleTypeGroup, bool includeInvalid)
         {
             GetRelationShipsResult res = new GetRelationShipsResult();
-            System.Data.DataTable dt = new System.Data.DataTable();
             baseRelationship rol = new baseRelationship(DB, codeLanguage, id0);
             // The query runs before the try, so its errors reach the caller. The array is sized to
             // the row count before any record is loaded.
-            dt = rol.GetRelationships(0, codeRoleType, codeRoleTypeGroup, includeInvalid);
+            System.Data.DataTable dt = rol.GetRelationships(0, codeRoleType, codeRoleTypeGroup, includeInvalid);
             res.GetRelationShips = new GetRelationShipInfo[dt.Rows.Count];
             try
             {
@@ -2928,11 +2922,10 @@ namespace cz.belletix.isor.Covenants
         public static GetRelationShipsResult GetRelationShipRolesSecondary(DBLib DB, string codeLanguage, long id1, string codeRoleType, string codeRoleTypeGroup, bool includeInvalid)
         {
             GetRelationShipsResult res = new GetRelationShipsResult();
-            System.Data.DataTable dt = new System.Data.DataTable();
             baseRelationship rol = new baseRelationship(DB, codeLanguage, id1);
             // Same as GetRelationShipRoles, but with position 1, looking from the secondary
             // object.
-            dt = rol.GetRelationships(1, codeRoleType, codeRoleTypeGroup, includeInvalid);
+            System.Data.DataTable dt = rol.GetRelationships(1, codeRoleType, codeRoleTypeGroup, includeInvalid);
             res.GetRelationShips = new GetRelationShipInfo[dt.Rows.Count];
             try
             {
