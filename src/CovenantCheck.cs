@@ -282,8 +282,8 @@ namespace cz.belletix.isor.Covenants
                     // Only standard covenants are computed from their expression. For other
                     // covenants the comparison below uses whatever EvaluatedValue the object
                     // already holds.
-                    Evaluator Expression = new Evaluator(covenant.Expression);
-                    ExpressionInfo info = Expression.Analyze();
+                    Evaluator evaluator = new Evaluator(covenant.Expression);
+                    ExpressionInfo info = evaluator.Analyze();
                     currentLevel = "2";
                     Hashtable eTable = new Hashtable();
                     IEnumerator i = info.SymbolTable.Keys.GetEnumerator();
@@ -369,36 +369,36 @@ namespace cz.belletix.isor.Covenants
                     // Any other scale code leaves the limit as stored.
                     int scaleup = 1;
                     if (covScale == "THOUSAND")
-                        scaleup = 1000;
+                        scaleup = (int)DataItemScale.SCALE_THOUSAND;
                     else if (covScale == "MILLION")
-                        scaleup = 1000000;
+                        scaleup = (int)DataItemScale.SCALE_MILLION;
 
-                    decimal BoundaryValue2 = (decimal)BoundaryValue * scaleup;
+                    decimal scaledBoundaryValue = (decimal)BoundaryValue * scaleup;
 
                     this.mCheckLog += " | EvaluatedValue=" + EvaluatedValue;
-                    this.mCheckLog += " | BoundaryValue=" + BoundaryValue2;
+                    this.mCheckLog += " | BoundaryValue=" + scaledBoundaryValue;
                     this.mCheckLog += " | Operator=" + oOperator.Code;
                     // An operator code not listed here counts as not fulfilled.
                     switch (oOperator.Code)
                     {
                         case "LESS":
-                            fulfilsCheck = EvaluatedValue < BoundaryValue2; break;
+                            fulfilsCheck = EvaluatedValue < scaledBoundaryValue; break;
                         case "LESS_EQUAL":
-                            fulfilsCheck = EvaluatedValue <= BoundaryValue2; break;
+                            fulfilsCheck = EvaluatedValue <= scaledBoundaryValue; break;
                         case "EQUAL":
-                            fulfilsCheck = EvaluatedValue == BoundaryValue2; break;
+                            fulfilsCheck = EvaluatedValue == scaledBoundaryValue; break;
                         case "NOT_EQUAL":
-                            fulfilsCheck = EvaluatedValue != BoundaryValue2; break;
+                            fulfilsCheck = EvaluatedValue != scaledBoundaryValue; break;
                         case "GREATER_EQUAL":
-                            fulfilsCheck = EvaluatedValue >= BoundaryValue2; break;
+                            fulfilsCheck = EvaluatedValue >= scaledBoundaryValue; break;
                         case "GREATER":
-                            fulfilsCheck = EvaluatedValue > BoundaryValue2; break;
+                            fulfilsCheck = EvaluatedValue > scaledBoundaryValue; break;
                         default:
                             fulfilsCheck = false; break;
                     }
                     // The distance to the limit is unsigned. An evaluated value of 2300 against a
                     // limit of 2500 gives 200, whichever operator applies.
-                    this.EvaluatedValueDiff = Math.Abs((decimal)EvaluatedValue - BoundaryValue2);
+                    this.EvaluatedValueDiff = Math.Abs((decimal)EvaluatedValue - scaledBoundaryValue);
 
                 }
                 else
