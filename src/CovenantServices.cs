@@ -1264,13 +1264,13 @@ namespace cz.belletix.isor.Covenants
 		/// <returns>Název objektu</returns>
         public static string GetObjectName(DBLib DB, string codeLanguage, long IdObject)
         {
-            baseObjectName lang = new baseObjectName(DB, codeLanguage);
+            baseObjectName objectName = new baseObjectName(DB, codeLanguage);
             // An object with no name mapping gives an empty string rather than an error.
-            if (lang.LoadByIdObject(IdObject))
+            if (objectName.LoadByIdObject(IdObject))
             {
-                baseName lang2 = new baseName(DB, codeLanguage);
-                lang2.BoolCheck(lang2.Load(lang.IdName));
-                return lang2.Name;
+                baseName name = new baseName(DB, codeLanguage);
+                name.BoolCheck(name.Load(objectName.IdName));
+                return name.Name;
             }
             return String.Empty;
         }
@@ -2497,21 +2497,20 @@ namespace cz.belletix.isor.Covenants
             GetLogResult res = new GetLogResult();
             try
             {
-                // This local "log" hides the static log4net logger for the rest of the method.
-                baseLog log = new baseLog(DB, "CZ");
-                if (log.Load(idObject, operation))
+                baseLog logEntry = new baseLog(DB, "CZ");
+                if (logEntry.Load(idObject, operation))
                 {
 
                     res.Failed = false;
                     res.ErrorText = String.Empty;
-                    res.Log.DateTime = log.DateTime;
-                    res.Log.Id0 = log.Id0;
-                    res.Log.IdLog = log.ID;
-                    res.Log.IdLogPlace = log.IdLogPlace;
-                    res.Log.IdUser = log.IdUser;
-                    res.Log.Note = log.Note;
-                    res.Log.Operation = log.Operation;
-                    res.Log.Result = log.Result;
+                    res.Log.DateTime = logEntry.DateTime;
+                    res.Log.Id0 = logEntry.Id0;
+                    res.Log.IdLog = logEntry.ID;
+                    res.Log.IdLogPlace = logEntry.IdLogPlace;
+                    res.Log.IdUser = logEntry.IdUser;
+                    res.Log.Note = logEntry.Note;
+                    res.Log.Operation = logEntry.Operation;
+                    res.Log.Result = logEntry.Result;
                 }
             }
             catch (Exception Exc)
